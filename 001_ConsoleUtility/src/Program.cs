@@ -32,16 +32,16 @@ namespace ConsoleUtility
 
             Console.WriteLine("Be wary: Aborting or crashing process will lead to what your dowloading progress will be lost!");
 
-            // .Result blocks until login completes. Only NetworkProblem and DataProblem stop the
+            // .Result blocks until login completes. Only ConnectionError and ServerRefuse stop the
             // run; any other status goes on to download.
             var log = api.Login(lg, pas).Result;
-            if (log.Status == RequestStatus.NetworkProblem)
+            if (log.Status == RequestStatus.ConnectionError)
             {
                 Console.WriteLine("Login to Nota unSuccesful! Check your network...");
                 Console.ReadKey();
                 return;
             }
-            if (log.Status == RequestStatus.DataProblem)
+            if (log.Status == RequestStatus.ServerRefuse)
             {
                 Console.WriteLine("Login to Nota unSuccesful! Check your data (login or pass)...");
                 Console.ReadKey();
@@ -57,7 +57,7 @@ namespace ConsoleUtility
             XmlSerializer serializer = new XmlSerializer(typeof(Script));
 
 		    // File.Create overwrites an existing file at path.
-		    using (var stream = File.Create(path))
+		    using (var stream = System.IO.File.Create(path))
 		    {
 		        serializer.Serialize(stream, dresult);
 		    }
