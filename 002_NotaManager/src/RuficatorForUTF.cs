@@ -11,6 +11,12 @@ namespace NotaManager
 	/// </summary>
 	public static class RuficatorForUTF
 	{
+		// .NET knows code page 932 only through the code pages encoding provider.
+		static RuficatorForUTF()
+		{
+			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+		}
+
 		/// <summary>
 		/// Maps single characters to the string decoded from a two-byte UTF-8 sequence, built once
 		/// when the type is first used. Characters absent from this table pass through ConvertToRus
