@@ -140,8 +140,12 @@ namespace NotaManager {
 			var response = await post(url, data);
 		}
 
+		// This waits off the caller's synchronization context, so that it can't deadlock it.
 		public void Post(List<NewTranslation> translations) {
-			throw new NotImplementedException();
+			Task.Run(async () => {
+				foreach (var translation in translations)
+					await Post(translation);
+			}).GetAwaiter().GetResult();
 		}
 
 		public List<Line> FindLines(string text) {
