@@ -140,7 +140,7 @@ namespace NotaManager {
 			var response = await post(url, data);
 		}
 
-		// This waits off the caller's synchronization context, so that it can't deadlock it.
+		// The two below wait off the caller's synchronization context, so that they can't deadlock it.
 		public void Post(List<NewTranslation> translations) {
 			Task.Run(async () => {
 				foreach (var translation in translations)
@@ -149,7 +149,7 @@ namespace NotaManager {
 		}
 
 		public List<Line> FindLines(string text) {
-			throw new NotImplementedException();
+			return Task.Run(() => GetTranslation()).GetAwaiter().GetResult().FindLines(text);
 		}
 
 		private async Task<HttpWebResponse> @get(string url) {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace NotaManager
 {
@@ -14,7 +15,18 @@ namespace NotaManager
         public List<Line> FindLines(string text, string lastFileId = null, string lastLineId = null)
         {
             var result = new List<Line>();
-
+            // Without a last line the search starts at once; with one, right after it.
+            var started = lastFileId == null || lastLineId == null;
+            foreach (var file in Files)
+            {
+                foreach (var line in file.Lines)
+                {
+                    if (!started)
+                        started = file.NotaID == lastFileId && line.NotaID == lastLineId;
+                    else if (line.Jap.Contains(text) || line.Eng.Contains(text) || line.Rus.Any(rus => rus.Value.Contains(text)))
+                        result.Add(line);
+                }
+            }
             return result;
         }
     }
