@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -19,9 +20,15 @@ namespace NotaManager.Tests
 			return (await api.GetTranslation()).Files.SelectMany(file => file.Lines).ToDictionary(line => line.NotaID);
 		}
 
+		static int connectionsToTheSite()
+		{
+			return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(connection => connection.RemoteEndPoint.Port == 80 && connection.State == TcpState.Established);
+		}
+
 		[Fact]
 		public async Task PostedTranslationsShowInTheNextDownload()
 		{
+			var connections = connectionsToTheSite();
 			var api = new DafaultNotaManager();
 			await api.Login(SiteFixture.Login, SiteFixture.Password);
 
@@ -30,6 +37,8 @@ namespace NotaManager.Tests
 				translation("239101", "4004", "Кто здесь?"),
 				translation("239101", "4004", "Здесь кто-нибудь есть?"),
 			});
+			// Each response is closed, so the login and the three posts leave at most one connection open.
+			Assert.True(connectionsToTheSite() <= connections + 1);
 
 			var lines = await download(api);
 			var single = Assert.Single(lines["4002"].Rus);

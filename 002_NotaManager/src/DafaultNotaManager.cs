@@ -29,7 +29,7 @@ namespace NotaManager {
 		public async Task<LoginResult> Login(string username, string password) {
 			try {
 				var data = string.Format(_loginTemplate, WebUtility.UrlEncode(username), WebUtility.UrlEncode(password));
-				var response = await post(_loginURL, data, false);
+				using var response = await post(_loginURL, data, false);
 				//if good redir to http://notabenoid.ru/index.php else to http://notabenoid.ru/register/login
 				if (response.ResponseUri.AbsoluteUri != "http://notabenoid.ru/index.php")
 					return new LoginResult() { Status = RequestStatus.ServerRefuse };
@@ -51,7 +51,7 @@ namespace NotaManager {
 
 			var script = new Script { Files = new List<File>() };
 
-			var response = await get(_bookURL);
+			using var response = await get(_bookURL);
 			var stream = response.GetResponseStream();
 			_document.Load(stream, Encoding.UTF8);
 			var chapters = _document.GetElementbyId("Chapters");
@@ -83,7 +83,7 @@ namespace NotaManager {
 			var chapterUrl = string.Format(_chapterURL, chapterId);
 			var file = new File() { Title = chapterTitle, NotaID = chapterId, Lines = new List<Line>() };
 
-			var response = await get(chapterUrl);
+			using var response = await get(chapterUrl);
 			var document = new HtmlDocument();
 			document.Load(response.GetResponseStream(), Encoding.UTF8);
 			var pagesNode = document.GetElementbyId("tb-main").Descendants("div").ElementWithAttribute("class", "chic-pages");
@@ -94,8 +94,8 @@ namespace NotaManager {
 			loadChapter(document, file);
 
 			foreach (var pageUrl in pageUrls) {
-				response = await get(chapterUrl + pageUrl);
-				document.Load(response.GetResponseStream(), Encoding.UTF8);
+				using var pageResponse = await get(chapterUrl + pageUrl);
+				document.Load(pageResponse.GetResponseStream(), Encoding.UTF8);
 				loadChapter(document, file);
 			}
 			script.Files.Add(file);
@@ -137,7 +137,7 @@ namespace NotaManager {
 		public async Task Post(NewTranslation translation) {
 			var url = string.Format(_translateURL, translation.TargetFileNotaID, translation.TargetLineNotaID);
 			var data = string.Format(_translationTextTemplate, WebUtility.UrlEncode(translation.Value));
-			var response = await post(url, data);
+			using var response = await post(url, data);
 		}
 
 		// The two below wait off the caller's synchronization context, so that they can't deadlock it.
