@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace NotaManager.Tests
@@ -44,6 +45,19 @@ namespace NotaManager.Tests
 
 			Assert.Equal("Ру 1!あ", bytes.ConvertToRus());
 			Assert.Equal("No 1!あ", bytes.ConvertToEng());
+		}
+
+		[Fact]
+		public void KeepsOnlyTheQuoteAfterTheSpeakersName()
+		{
+			// "Ai「Hi!」", "「Hi!」" and "Ai「Hi!" in code page 932: 「 is 129 'u' and 」 is 129 'v'.
+			var named = new byte[] { (byte)'A', (byte)'i', 129, (byte)'u', (byte)'H', (byte)'i', (byte)'!', 129, (byte)'v' };
+			var unnamed = named.Skip(2).ToArray();
+			var unended = named.Take(7).ToArray();
+
+			Assert.Equal("Hi!", named.ConvertToEng());
+			Assert.Equal("Hi!", unnamed.ConvertToEng());
+			Assert.Equal("Ai「Hi!", unended.ConvertToEng());
 		}
 	}
 }

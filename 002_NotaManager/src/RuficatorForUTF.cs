@@ -195,46 +195,36 @@ namespace NotaManager
 		}
 
 		/// <summary>
-		/// Looks for character 129 followed by 'u' (start) or 'v' (end). If a start is found,
-		/// returns the text strictly between that 'u' and the end 'v'. Otherwise it returns the
-		/// whole text.
+		/// Looks for the start marker '「' and the end marker '」' (bytes 129 'u' and 129 'v', which
+		/// code page 932 has decoded into one character each). If a start is found and an end
+		/// follows it, returns the text strictly between them. Otherwise it returns the whole text.
 		/// </summary>
 		static string ChopNames(this string text)
 		{
 			var result = "";
 
-			var fp = false;
-			// A found 'u' always follows at least one character, so bt stays 0 only when no start
-			// exists.
-			int bt = 0;
+			// bt stays -1 when no start exists.
+			int bt = -1;
 			int et = 0;
 			int i = 0;
 			foreach (var b in text)
 			{
-				if (b == ((char)129))
+				// A later marker overwrites an earlier one, so the last start and the last end
+				// are used.
+				if (b == '「')
 				{
-					fp = true;
+					bt = i;
 				}
-				else if (fp)
+				if (b == '」')
 				{
-					// A later marker overwrites an earlier one, so the last start and the last end
-					// are used.
-					if (b == 'u')
-					{
-						bt = i;
-					}
-					if (b == 'v')
-					{
-						et = i;
-					}
-					fp = false;
+					et = i;
 				}
 
 				i++;
 			}
-			// An end marker must follow the start. Otherwise et - bt - 1 is negative and Substring
-			// throws ArgumentOutOfRangeException.
-			if (bt != 0)
+			// Without an end marker after the start, et - bt - 1 would be negative, so the whole
+			// text is kept.
+			if (bt != -1 && et > bt)
 			{
 				// Example: with markers at indices 0–1 and 5–6, bt = 1 and et = 6, so indices 2
 				// through 5 are kept.
