@@ -1,7 +1,7 @@
 /*
- * Stand-in for Windows' kernel32.dll on Linux: the two calls that Remember11Manager imports,
- * OpenProcess and ReadProcessMemory. Built as kernel32.dll.so (stubs/setup.sh), a name that .NET
- * tries for [DllImport("kernel32.dll")], next to the app or on LD_LIBRARY_PATH.
+ * Stand-in for Windows' kernel32.dll on Linux: the three calls that Remember11Manager imports,
+ * OpenProcess, ReadProcessMemory and CloseHandle. Built as kernel32.dll.so (stubs/setup.sh), a name
+ * that .NET tries for [DllImport("kernel32.dll")], next to the app or on LD_LIBRARY_PATH.
  */
 #define _GNU_SOURCE
 #include <stdint.h>
@@ -22,4 +22,10 @@ int ReadProcessMemory(int process, int baseAddress, unsigned char *buffer, int s
 
 	*bytesRead = count < 0 ? 0 : (int)count;
 	return count > 0;
+}
+
+/* The handle is the process id, so there is nothing to release. */
+int CloseHandle(intptr_t object)
+{
+	return 1;
 }

@@ -24,6 +24,8 @@ namespace NotaManager
 		[DllImport("kernel32.dll")]
 		public static extern bool ReadProcessMemory(int hProcess, int lpBaseAddress, byte[] lpBuffer, int dwSize, ref int lpNumberOfBytesRead);
 
+		[DllImport("kernel32.dll")]
+		public static extern bool CloseHandle(IntPtr hObject);
 
 		public string GetCurrentText(string processName, bool russian = false)
 		{
@@ -55,6 +57,8 @@ namespace NotaManager
 
 				++addr;
 			}
+
+			CloseHandle(processHandle);
 
 			var bytes = _allBytes.ToArray();
 
