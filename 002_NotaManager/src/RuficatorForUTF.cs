@@ -226,8 +226,8 @@ namespace NotaManager
 			// text is kept.
 			if (bt != -1 && et > bt)
 			{
-				// Example: with markers at indices 0–1 and 5–6, bt = 1 and et = 6, so indices 2
-				// through 5 are kept.
+				// Example: with markers at indices 0 and 4, bt = 0 and et = 4, so indices 1
+				// through 3 are kept.
 				result = text.Substring(bt + 1, et - bt - 1);
 			}
 			else
