@@ -16,7 +16,7 @@ namespace NotaManager
 
 		List<byte> _allBytes = new List<byte>();
 
-		private const int PROCESS_WM_READ = 0x0010;
+		private const int PROCESS_VM_READ = 0x0010;
 
 		[DllImport("kernel32.dll")]
 		public static extern IntPtr OpenProcess(int dwDesiredAccess, bool bInheritHandle, int dwProcessId);
@@ -37,7 +37,7 @@ namespace NotaManager
 				return null;
 			}
 
-			var processHandle = OpenProcess(PROCESS_WM_READ, false, processes[0].Id);
+			var processHandle = OpenProcess(PROCESS_VM_READ, false, processes[0].Id);
 
 			int bytesRead = 0;
 			int addr = 15208288;
