@@ -71,7 +71,7 @@ namespace NotaManager {
 					break;
 				await loadChapter(item.Id, item.Title, script);
 				if (callback != null) {
-					double val = (double)progress / (double)count;
+					double val = (double)progress / count;
 					callback(val * 100);
 				}
 				progress++;
@@ -152,12 +152,11 @@ namespace NotaManager {
 			return Task.Run(() => GetTranslation()).GetAwaiter().GetResult().FindLines(text);
 		}
 
-		private async Task<HttpWebResponse> @get(string url) {
+		private async Task<HttpWebResponse> get(string url) {
 			var httpRequest = WebRequest.CreateHttp(url);
 			httpRequest.CookieContainer = _cookies;
 			httpRequest.Proxy = null;
-			var response = (HttpWebResponse)await httpRequest.GetResponseAsync();
-			return response;
+			return (HttpWebResponse)await httpRequest.GetResponseAsync();
 		}
 
 		private async Task<HttpWebResponse> post(string url, string data, bool updateCookies = false) {
@@ -176,8 +175,7 @@ namespace NotaManager {
 				await stream.WriteAsync(dataUTF8, 0, dataLength);
 			}
 
-			var response = (HttpWebResponse)(await httpRequest.GetResponseAsync());
-			return response;
+			return (HttpWebResponse)await httpRequest.GetResponseAsync();
 		}
 	}
 }

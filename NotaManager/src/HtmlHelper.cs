@@ -17,8 +17,7 @@ namespace NotaManager
 		/// </summary>
 		public static HtmlNode ElementWithAttribute(this IEnumerable<HtmlNode> nodes, string attributeName, string attributeValue)
 		{
-			var node = nodes.FirstOrDefault(x => x.Attributes.Any(attr => attr.Name == attributeName && attr.Value.Contains(attributeValue)));
-			return node;
+			return nodes.FirstOrDefault(x => x.Attributes.Any(attr => attr.Name == attributeName && attr.Value.Contains(attributeValue)));
 		}
 	}
 }
