@@ -158,9 +158,9 @@ namespace NotaManager
 		/// Decodes with code page 932 (Shift-JIS), trims through ChopNames, then replaces every
 		/// character found in _conversion.
 		/// </summary>
-		public static string ConvertToRus(this byte[] sourceString)
+		public static string ConvertToRus(this byte[] sourceBytes)
 		{
-			var ansiString = Encoding.GetEncoding(932).GetString(sourceString);
+			var ansiString = Encoding.GetEncoding(932).GetString(sourceBytes);
 
 			var stringBuffer = ChopNames(ansiString);
 
@@ -185,9 +185,9 @@ namespace NotaManager
 		/// <summary>
 		/// Same decoding and trimming as ConvertToRus, but without character replacement.
 		/// </summary>
-		public static string ConvertToEng(this byte[] sourceString)
+		public static string ConvertToEng(this byte[] sourceBytes)
 		{
-			var ansiString = Encoding.GetEncoding(932).GetString(sourceString);
+			var ansiString = Encoding.GetEncoding(932).GetString(sourceBytes);
 
 			var stringBuffer = ChopNames(ansiString);
 
