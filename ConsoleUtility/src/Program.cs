@@ -34,14 +34,14 @@ namespace ConsoleUtility
 
             // .Result blocks until login completes. Only ConnectionError and ServerRefuse stop the
             // run; any other status goes on to download.
-            var log = api.Login(lg, pas).Result;
-            if (log.Status == RequestStatus.ConnectionError)
+            var loginResult = api.Login(lg, pas).Result;
+            if (loginResult.Status == RequestStatus.ConnectionError)
             {
                 Console.WriteLine("Login to Nota unSuccesful! Check your network...");
                 Console.ReadKey();
                 return;
             }
-            if (log.Status == RequestStatus.ServerRefuse)
+            if (loginResult.Status == RequestStatus.ServerRefuse)
             {
                 Console.WriteLine("Login to Nota unSuccesful! Check your data (login or pass)...");
                 Console.ReadKey();
@@ -52,14 +52,14 @@ namespace ConsoleUtility
 
 		    // GetTranslation is given the callback for progress; .Result blocks Main until the
 		    // whole script is downloaded, so a crash before this returns leaves nothing saved.
-		    var dresult = api.GetTranslation(callback).Result;
+		    var script = api.GetTranslation(callback).Result;
             
             XmlSerializer serializer = new XmlSerializer(typeof(Script));
 
 		    // File.Create overwrites an existing file at path.
 		    using (var stream = System.IO.File.Create(path))
 		    {
-		        serializer.Serialize(stream, dresult);
+		        serializer.Serialize(stream, script);
 		    }
 
             Console.WriteLine("All done! Press any key to exit...");
